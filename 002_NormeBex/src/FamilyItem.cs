@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB.Mechanical;
-using NormeBex.Properties;
 using NormeBex.Resources;
 #endregion
 
@@ -521,7 +520,7 @@ namespace NormeBex
                         {
                             // Each placed element hosted on a duct gets "Gaine.Diam" set to 250;
                             // [0] throws when the parameter is missing on either element.
-                            var param = new JliRvt.FiParameter
+                            var param = new WelrarioRvt.FiParameter
                                 (m_duct.GetParameters("Diamètre")[0]);
                             m_UIDocument.Document.GetElement(element_id).GetParameters("Gaine.Diam")[0].Set(250);
                             System.Windows.Forms.MessageBox.Show(m_duct.Name + " " + param.ValueAsString);

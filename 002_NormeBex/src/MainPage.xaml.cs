@@ -12,7 +12,7 @@ namespace NormeBex
     using Autodesk.Revit.UI.Selection;
     using System.Windows.Media;
     using System.Windows.Input;
-    using JliRvt;
+    using WelrarioRvt;
     using System.ComponentModel;
     using System.Linq;
     using System.Runtime.CompilerServices;

@@ -31,7 +31,7 @@ namespace NormeBex
             {
                 this.Title = this.Title + " LITE";
             }
-            UserPreference = FiPublicMethode.LoadPreferenceuser();
+            UserPreference = FiPublicMethode.LoadUserPreference(FiPublicMethode.sPathUserPreference);
         }
 
         /// <summary>

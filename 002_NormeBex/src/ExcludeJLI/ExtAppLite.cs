@@ -2,7 +2,7 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
-using NormeBex.ExtCommand;
+using NormeBex.ExcludeWELRARIO;
 using System;
 using System.Linq;
 using System.Threading;
@@ -31,19 +31,19 @@ namespace NormeBex.ExcludeJLI
         /// </summary>
         public Result OnStartup(UIControlledApplication uiApp)
         {
-            System.Globalization.CultureInfo actualCultureInfo = JliRvt.RvtFunctions.GetLanguageInterfaceRevit(uiApp, false);
+            System.Globalization.CultureInfo actualCultureInfo = WelrarioRvt.RvtFunctions.GetLanguageInterfaceRevit(uiApp, false);
             Log.Message("actualCultureInfo " + actualCultureInfo.DisplayName.ToUpper(), 0);
             if (!actualCultureInfo.DisplayName.ToUpper().Contains("FR"))
             {
                 Thread.CurrentThread.CurrentUICulture = actualCultureInfo;
             }
 
-            string val1 = JliRvt.Utils.CDralalia.GetVal1();
-            string val2 = JliRvt.Utils.CDralalia.GetVal2();
+            string val1 = WelrarioRvt.Utils.CDralalia.GetVal1();
+            string val2 = WelrarioRvt.Utils.CDralalia.GetVal2();
 
             // Startup stops with Failed when this check rejects the two values. The message comes
             // from the resource dictionary in the culture set above.
-            JliRvt.Utils.CDralalia cfisa = new JliRvt.Utils.CDralalia(val1, val2);
+            WelrarioRvt.Utils.CDralalia cfisa = new WelrarioRvt.Utils.CDralalia(val1, val2);
             if (!cfisa.cDralaliaK())
             {
                 Log.Message(Resources.DicoLanguage.ms19, 1);

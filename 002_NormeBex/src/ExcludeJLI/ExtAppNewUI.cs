@@ -1,6 +1,6 @@
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
-using NormeBex.ExtCommand;
+using NormeBex.ExcludeWELRARIO;
 using System;
 using System.Linq;
 using System.Windows;
@@ -30,7 +30,7 @@ namespace NormeBex.ExcludeJLI
             {
                 // Without this licence level the add-in cancels quietly: no page, pane or event
                 // handler is created.
-                if (!JliRvt.Functions.hasLicenceLevel2(false))
+                if (!WelrarioRvt.Functions.hasLicenceLevel2(false))
                 {
                     return Result.Cancelled;
                 }
@@ -47,7 +47,7 @@ namespace NormeBex.ExcludeJLI
 
                 }
                 // This failure returns Failed, unlike the earlier check, which returns Cancelled.
-                if (!JliRvt.Functions.hasLicenceLevel2(true))
+                if (!WelrarioRvt.Functions.hasLicenceLevel2(true))
                 {
                     return Result.Failed;
                 }

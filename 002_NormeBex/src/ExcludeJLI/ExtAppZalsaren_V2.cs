@@ -1,6 +1,6 @@
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
-using NormeBex.ExtCommand;
+using NormeBex.ExcludeWELRARIO;
 using System;
 using System.IO;
 using System.Reflection;

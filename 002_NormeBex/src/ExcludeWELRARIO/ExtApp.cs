@@ -56,7 +56,7 @@ namespace NormeBex.ExcludeWELRARIO
 
                 // Only the RMEP product runs the full edition. Every other product value turns on
                 // lite mode, which changes the pane title further down.
-                if (PublicValues.ActualProduct == EnumFiProduct.RMEP)
+                if (PublicValues.ActualProduct == EnumFiProduct.RmepDralalia)
                     FiPublicMethode.isLiteVersion = false;
                 else
                 {

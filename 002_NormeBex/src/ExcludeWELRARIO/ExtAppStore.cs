@@ -17,7 +17,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.ApplicationServices;
-using DorteLorCommon;
 using System.Windows.Forms;
 using System.Windows.Input;
 

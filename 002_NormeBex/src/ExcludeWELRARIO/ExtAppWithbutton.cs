@@ -14,7 +14,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.ApplicationServices;
-using DorteLorCommon;
 
 
 namespace NormeBex.ExcludeWELRARIO

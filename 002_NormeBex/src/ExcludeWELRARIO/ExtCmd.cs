@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.ApplicationServices;
 using WelrarioRvt.Utils;
+using NormeBex.ExcludeJLI;
 
 namespace NormeBex.ExcludeWELRARIO
 {
