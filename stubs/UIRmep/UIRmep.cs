@@ -6,7 +6,7 @@ namespace UIRmep
 
     public static class PublicValues
     {
-        public static EnumFiProduct ActualProduct { get; set; } = EnumFiProduct.None;
+        public static EnumFiProduct ActualProduct { get; } = EnumFiProduct.None;
     }
 
     public static class FiPublicSpecificVersionRevit

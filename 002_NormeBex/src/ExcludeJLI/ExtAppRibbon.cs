@@ -11,11 +11,8 @@ namespace NormeBex.ExcludeJLI
         /// </summary>
         private RibbonPanel CreateRibbonPanel(UIControlledApplication application, bool isDralaliaRMEPLance)
         {
-            RibbonPanel panel = isDralaliaRMEPLance ? GetRibonPanelByID("DRALALIA", "NormeBex", application) : null;
-            if (panel == null)
-            {
-                panel = application.CreateRibbonPanel("NormeBex");
-            }
+            RibbonPanel panel = (isDralaliaRMEPLance ? GetRibonPanelByID("DRALALIA", "NormeBex", application) : null)
+                ?? application.CreateRibbonPanel("NormeBex");
             panel.AddItem(new PushButtonData("DorteLor", "DorteLor", typeof(ExtCmdLite).Assembly.Location, typeof(ExtCmdLite).FullName));
             return panel;
         }

@@ -10,11 +10,8 @@ namespace NormeBex.ExcludeWELRARIO
         /// </summary>
         private RibbonPanel CreateRibbonPanel(UIControlledApplication application, bool isDralaliaRMEPLance)
         {
-            RibbonPanel panel = isDralaliaRMEPLance ? GetRibonPanelByID("DRALALIA", "NormeBex", application) : null;
-            if (panel == null)
-            {
-                panel = application.CreateRibbonPanel("NormeBex");
-            }
+            RibbonPanel panel = (isDralaliaRMEPLance ? GetRibonPanelByID("DRALALIA", "NormeBex", application) : null)
+                ?? application.CreateRibbonPanel("NormeBex");
             panel.AddItem(new PushButtonData("DorteLor", "DorteLor", typeof(ExtCmdLiteCustom).Assembly.Location, typeof(ExtCmdLiteCustom).FullName));
             return panel;
         }
@@ -27,11 +24,8 @@ namespace NormeBex.ExcludeWELRARIO
         /// </summary>
         private RibbonPanel CreateRibbonPanel(UIControlledApplication application, bool isDralaliaRMEPLance)
         {
-            RibbonPanel panel = isDralaliaRMEPLance ? GetRibonPanelByID("DRALALIA", "NormeBex", application) : null;
-            if (panel == null)
-            {
-                panel = application.CreateRibbonPanel("NormeBex");
-            }
+            RibbonPanel panel = (isDralaliaRMEPLance ? GetRibonPanelByID("DRALALIA", "NormeBex", application) : null)
+                ?? application.CreateRibbonPanel("NormeBex");
             panel.AddItem(new PushButtonData("DorteLor", "DorteLor", typeof(ExtCmdStore).Assembly.Location, typeof(ExtCmdStore).FullName));
             return panel;
         }

@@ -6,154 +6,72 @@ using Autodesk.Revit.DB;
 namespace NormeBex.ExcludeWELRARIO
 {
     /// <summary>
-    /// Shows the pane registered by ExtAppLiteCustom, as ExtCmd does for ExtApp.
+    /// Shows the pane of an edition, as ExtCmd does for ExtApp: every failure is logged and
+    /// returns Failed.
     /// </summary>
+    static class ExtCmdShowPane
+    {
+        internal static Result Execute(ExternalCommandData cmdData, DockablePaneId paneId)
+        {
+            try
+            {
+                if (!DockablePane.PaneExists(paneId))
+                { MessageBox.Show("Ereur 9845"); throw new Exception("Ereur 9845 paneId introuvable.");}
+
+                DockablePane dockablePane = cmdData.Application.GetDockablePane(paneId);
+
+                if (dockablePane != null)
+                { dockablePane.Show(); }
+                else { throw new Exception("Ereur 987545 pane null."); }
+
+                return Result.Succeeded;
+
+            }
+            catch (Exception exc)
+            {
+                Log.Message(exc,1);
+                return Result.Failed;
+            }
+        }
+    }
+
+    /// <summary>Shows the pane registered by ExtAppLiteCustom.</summary>
     [Autodesk.Revit.Attributes.Transaction(Autodesk.Revit.Attributes.TransactionMode.Manual)]
     public class ExtCmdLiteCustom : Autodesk.Revit.UI.IExternalCommand
     {
-        static ExternalCommandData _cachedCmdData;
-        public static Autodesk.Revit.UI.UIApplication CachedUiApp
-        {
-            get { return _cachedCmdData.Application; }
-        }
-
         public Result Execute(ExternalCommandData cmdData, ref string msg, ElementSet elemSet)
         {
-            _cachedCmdData = cmdData;
-
-            try
-            {
-                if (!DockablePane.PaneExists(ExtAppLiteCustom.paneId))
-                { MessageBox.Show("Ereur 9845"); throw new Exception("Ereur 9845 paneId introuvable.");}
-
-                DockablePane dockablePane = CachedUiApp.GetDockablePane(ExtAppLiteCustom.paneId);
-
-                if (dockablePane != null)
-                { dockablePane.Show(); }
-                else { throw new Exception("Ereur 987545 pane null."); }
-
-                return Result.Succeeded;
-
-            }
-            catch (Exception exc)
-            {
-                Log.Message(exc,1);
-                return Result.Failed;
-            }
+            return ExtCmdShowPane.Execute(cmdData, ExtAppLiteCustom.paneId);
         }
     }
 
-    /// <summary>
-    /// Shows the pane registered by ExtAppOLD, as ExtCmd does for ExtApp.
-    /// </summary>
+    /// <summary>Shows the pane registered by ExtAppOLD.</summary>
     [Autodesk.Revit.Attributes.Transaction(Autodesk.Revit.Attributes.TransactionMode.Manual)]
     public class ExtCmdOLD : Autodesk.Revit.UI.IExternalCommand
     {
-        static ExternalCommandData _cachedCmdData;
-        public static Autodesk.Revit.UI.UIApplication CachedUiApp
-        {
-            get { return _cachedCmdData.Application; }
-        }
-
         public Result Execute(ExternalCommandData cmdData, ref string msg, ElementSet elemSet)
         {
-            _cachedCmdData = cmdData;
-
-            try
-            {
-                if (!DockablePane.PaneExists(ExtAppOLD.paneId))
-                { MessageBox.Show("Ereur 9845"); throw new Exception("Ereur 9845 paneId introuvable.");}
-
-                DockablePane dockablePane = CachedUiApp.GetDockablePane(ExtAppOLD.paneId);
-
-                if (dockablePane != null)
-                { dockablePane.Show(); }
-                else { throw new Exception("Ereur 987545 pane null."); }
-
-                return Result.Succeeded;
-
-            }
-            catch (Exception exc)
-            {
-                Log.Message(exc,1);
-                return Result.Failed;
-            }
+            return ExtCmdShowPane.Execute(cmdData, ExtAppOLD.paneId);
         }
     }
 
-    /// <summary>
-    /// Shows the pane registered by ExtAppWithBUtton, as ExtCmd does for ExtApp.
-    /// </summary>
+    /// <summary>Shows the pane registered by ExtAppWithBUtton.</summary>
     [Autodesk.Revit.Attributes.Transaction(Autodesk.Revit.Attributes.TransactionMode.Manual)]
     public class ExtCmdWithBUtton : Autodesk.Revit.UI.IExternalCommand
     {
-        static ExternalCommandData _cachedCmdData;
-        public static Autodesk.Revit.UI.UIApplication CachedUiApp
-        {
-            get { return _cachedCmdData.Application; }
-        }
-
         public Result Execute(ExternalCommandData cmdData, ref string msg, ElementSet elemSet)
         {
-            _cachedCmdData = cmdData;
-
-            try
-            {
-                if (!DockablePane.PaneExists(ExtAppWithBUtton.paneId))
-                { MessageBox.Show("Ereur 9845"); throw new Exception("Ereur 9845 paneId introuvable.");}
-
-                DockablePane dockablePane = CachedUiApp.GetDockablePane(ExtAppWithBUtton.paneId);
-
-                if (dockablePane != null)
-                { dockablePane.Show(); }
-                else { throw new Exception("Ereur 987545 pane null."); }
-
-                return Result.Succeeded;
-
-            }
-            catch (Exception exc)
-            {
-                Log.Message(exc,1);
-                return Result.Failed;
-            }
+            return ExtCmdShowPane.Execute(cmdData, ExtAppWithBUtton.paneId);
         }
     }
 
-    /// <summary>
-    /// Shows the pane registered by ExtAppZalsaren, as ExtCmd does for ExtApp.
-    /// </summary>
+    /// <summary>Shows the pane registered by ExtAppZalsaren.</summary>
     [Autodesk.Revit.Attributes.Transaction(Autodesk.Revit.Attributes.TransactionMode.Manual)]
     public class ExtCmdZalsaren_V1 : Autodesk.Revit.UI.IExternalCommand
     {
-        static ExternalCommandData _cachedCmdData;
-        public static Autodesk.Revit.UI.UIApplication CachedUiApp
-        {
-            get { return _cachedCmdData.Application; }
-        }
-
         public Result Execute(ExternalCommandData cmdData, ref string msg, ElementSet elemSet)
         {
-            _cachedCmdData = cmdData;
-
-            try
-            {
-                if (!DockablePane.PaneExists(ExtAppZalsaren.paneId))
-                { MessageBox.Show("Ereur 9845"); throw new Exception("Ereur 9845 paneId introuvable.");}
-
-                DockablePane dockablePane = CachedUiApp.GetDockablePane(ExtAppZalsaren.paneId);
-
-                if (dockablePane != null)
-                { dockablePane.Show(); }
-                else { throw new Exception("Ereur 987545 pane null."); }
-
-                return Result.Succeeded;
-
-            }
-            catch (Exception exc)
-            {
-                Log.Message(exc,1);
-                return Result.Failed;
-            }
+            return ExtCmdShowPane.Execute(cmdData, ExtAppZalsaren.paneId);
         }
     }
 }
