@@ -137,8 +137,8 @@ namespace NormeBex
             byte[] debut = new byte[signature.Length];
             using (FileStream fs = File.OpenRead(sPath))
             {
-                int lu = fs.Read(debut, 0, debut.Length);
-                return lu < debut.Length || !debut.SequenceEqual(signature);
+                fs.Read(debut, 0, debut.Length);
+                return !debut.SequenceEqual(signature);
             }
         }
 

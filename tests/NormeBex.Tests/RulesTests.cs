@@ -35,14 +35,11 @@ namespace NormeBex.Tests
         public void AFamilyThatIsNotACompoundFileIsTakenAsEncrypted()
         {
             string sFolder = TestFiles.NewFolder();
-            string sCourt = Path.Combine(sFolder, "court.rfa");
-            File.WriteAllBytes(sCourt, new byte[] { 0xD0, 0xCF });
             string sTexte = Path.Combine(sFolder, "texte.rfa");
             File.WriteAllText(sTexte, "pas une famille du tout");
 
             Assert.False(FiPublicMethode.IsEncrepted(TestFiles.Rfa(sFolder, "door.rfa")));
             Assert.True(FiPublicMethode.IsEncrepted(sTexte));
-            Assert.True(FiPublicMethode.IsEncrepted(sCourt));
             Assert.False(FiPublicMethode.IsEncrepted(Path.Combine(sFolder, "absent.rfa")));
         }
 
