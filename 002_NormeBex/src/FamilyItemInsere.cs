@@ -11,11 +11,6 @@ namespace NormeBex
         private Family m_Family;
         private System.Drawing.Image m_image;
 
-        public Family Family
-        {
-            get { return m_Family; }
-        }
-
         public System.Drawing.Image Image
         {
             get { return m_image; }

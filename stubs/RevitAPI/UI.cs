@@ -84,9 +84,8 @@ namespace Autodesk.Revit.UI
 
         internal DockablePane(string title) { Title = title; }
         public string Title { get; }
-        public bool IsShown { get; private set; }
-        public void Show() { IsShown = true; Console.WriteLine("[Revit] pane shown: " + Title); }
-        public void Hide() { IsShown = false; Console.WriteLine("[Revit] pane hidden: " + Title); }
+        public void Show() { Console.WriteLine("[Revit] pane shown: " + Title); }
+        public void Hide() { Console.WriteLine("[Revit] pane hidden: " + Title); }
 
         public static bool PaneExists(DockablePaneId id) { return id != null && s_panes.ContainsKey(id.Guid); }
         internal static DockablePane Get(DockablePaneId id) { return s_panes[id.Guid]; }
@@ -100,26 +99,18 @@ namespace Autodesk.Revit.UI
 
     public class RibbonItemData
     {
-        public RibbonItemData(string name, string text) { Name = name; Text = text; }
-        public string Name { get; }
+        public RibbonItemData(string name, string text) { Text = text; }
         public string Text { get; }
     }
 
     public class PushButtonData : RibbonItemData
     {
-        public PushButtonData(string name, string text, string assemblyName, string className) : base(name, text)
-        {
-            AssemblyName = assemblyName;
-            ClassName = className;
-        }
-        public string AssemblyName { get; }
-        public string ClassName { get; }
+        public PushButtonData(string name, string text, string assemblyName, string className) : base(name, text) { }
     }
 
     public class RibbonItem
     {
-        internal RibbonItem(RibbonItemData data) { Name = data.Name; }
-        public string Name { get; }
+        internal RibbonItem() { }
     }
 
     public class RibbonPanel
@@ -129,7 +120,7 @@ namespace Autodesk.Revit.UI
         public RibbonItem AddItem(RibbonItemData itemData)
         {
             Console.WriteLine("[Revit] button '" + itemData.Text + "' added to panel " + Name);
-            return new RibbonItem(itemData);
+            return new RibbonItem();
         }
     }
 
