@@ -16,7 +16,6 @@ namespace NormeBex
                 { View.LargeIcon, "Grandes icônes" },
                 { View.SmallIcon, "Petites icônes" },
                 { View.List, "Liste" },
-                { View.Details, "Détails" },
                 { View.Tile, "Mosaïque" },
             };
         }

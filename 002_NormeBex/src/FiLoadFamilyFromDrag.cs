@@ -27,9 +27,8 @@ namespace NormeBex
         /// A family of a library loads one type, or the chosen type when a type catalogue is beside
         /// it; a family already in the project is placed from its own first type.
         /// </summary>
-        public void Execute(UIApplication uiApp, object data)
+        public void Execute(UIDocument uidoc, object data)
         {
-            UIDocument uidoc = uiApp.ActiveUIDocument;
             if (m_FamilyItemInsere != null)
             {
                 try

@@ -27,7 +27,7 @@ namespace NormeBex
         internal static string sCUSTOMETITLE;
 
         internal static Document DocumentActuel;
-        internal static string NameTopNode;
+        internal static string NameTopNode = "[]";
         internal static string savedTagNoeud;
         internal static List<ElementId> _added_element_ids = new List<ElementId>();
 

@@ -35,7 +35,7 @@ namespace Autodesk.Revit.UI
 
     public interface IDropHandler
     {
-        void Execute(UIApplication app, object data);
+        void Execute(UIDocument document, object data);
     }
 
     public class ElementSet { }
@@ -184,8 +184,8 @@ namespace Autodesk.Revit.UI
         public bool CanPostCommand(RevitCommandId commandId) { return false; }
         public void PostCommand(RevitCommandId commandId) { throw new InvalidOperationException("No command can be posted."); }
 
-        /// <summary>The drop happens at once, in the session's application.</summary>
-        public static void DoDragDrop(object data, IDropHandler handler) { handler.Execute(s_current, data); }
+        /// <summary>The drop happens at once, on the active document of the session's application.</summary>
+        public static void DoDragDrop(object data, IDropHandler handler) { handler.Execute(s_current.ActiveUIDocument, data); }
     }
 
     public class PromptForFamilyInstancePlacementOptions

@@ -112,7 +112,7 @@ namespace NormeBex.Tests
         {
             string sFolder = TestFiles.NewFolder();
             string sPath = Path.Combine(sFolder, "DorteLor", "UserPreference.xml");
-            var preference = new UserPreference { FontSize = 14, LastSelectedBible = "familles", affichageListViewFamily = System.Windows.Forms.View.Details };
+            var preference = new UserPreference { FontSize = 14, LastSelectedBible = "familles", affichageListViewFamily = System.Windows.Forms.View.Tile };
 
             Assert.True(FiPublicMethode.SaveUserPreference(preference, sPath));
             UserPreference lu = FiPublicMethode.LoadUserPreference(sPath);
@@ -120,7 +120,7 @@ namespace NormeBex.Tests
             Assert.Equal(preference.guidBrowser, lu.guidBrowser);
             Assert.Equal(14, lu.FontSize);
             Assert.Equal("familles", lu.LastSelectedBible);
-            Assert.Equal(System.Windows.Forms.View.Details, lu.affichageListViewFamily);
+            Assert.Equal(System.Windows.Forms.View.Tile, lu.affichageListViewFamily);
             Assert.Null(FiPublicMethode.LoadUserPreference(Path.Combine(sFolder, "absent.xml")));
             File.WriteAllText(Path.Combine(sFolder, "abime.xml"), "<UserPreference>");
             Assert.Null(FiPublicMethode.LoadUserPreference(Path.Combine(sFolder, "abime.xml")));
@@ -154,10 +154,10 @@ namespace NormeBex.Tests
             string sPath = TestFiles.Rfa(TestFiles.NewFolder(), "door.rfa");
 
             var item = new FamilyItem(new FileInfo(sPath));
-            new FiLoadFamilyFromDrag(item).Execute(uiApp, new System.Windows.Forms.DataObject());
+            UIApplication.DoDragDrop(new System.Windows.Forms.DataObject(), new FiLoadFamilyFromDrag(item));
             var again = new FamilyItem(new FileInfo(sPath));
-            new FiLoadFamilyFromDrag(again).Execute(uiApp, new System.Windows.Forms.DataObject());
-            new FiLoadFamilyFromDrag(new FamilyItemInsere(item.Family)).Execute(uiApp, null);
+            UIApplication.DoDragDrop(new System.Windows.Forms.DataObject(), new FiLoadFamilyFromDrag(again));
+            UIApplication.DoDragDrop(null, new FiLoadFamilyFromDrag(new FamilyItemInsere(item.Family)));
 
             Assert.Equal("door", item.Family.Name);
             Assert.Same(item.Family, again.Family);
