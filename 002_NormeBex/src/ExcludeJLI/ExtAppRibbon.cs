@@ -13,8 +13,7 @@ namespace NormeBex.ExcludeJLI
         {
             RibbonPanel panel = (isDralaliaRMEPLance ? GetRibonPanelByID("DRALALIA", "NormeBex", application) : null)
                 ?? application.CreateRibbonPanel("NormeBex");
-            panel.AddItem(new PushButtonData("DorteLor", "DorteLor", typeof(ExtCmdLite).Assembly.Location, typeof(ExtCmdLite).FullName));
-            return panel;
+            return ExtAppButton.AddTo(panel, typeof(ExtCmdLite));
         }
     }
 
@@ -22,7 +21,7 @@ namespace NormeBex.ExcludeJLI
     {
         private void CreateRibbonPanel(RibbonPanel panel)
         {
-            panel.AddItem(new PushButtonData("DorteLor", "DorteLor", typeof(ExtCmdZalsaren).Assembly.Location, typeof(ExtCmdZalsaren).FullName));
+            ExtAppButton.AddTo(panel, typeof(ExtCmdZalsaren));
         }
     }
 }

@@ -1,7 +1,18 @@
+using System;
 using Autodesk.Revit.UI;
 
 namespace NormeBex.ExcludeWELRARIO
 {
+    /// <summary>The DorteLor button that every edition puts in its panel, running the edition's command.</summary>
+    static class ExtAppButton
+    {
+        internal static RibbonPanel AddTo(RibbonPanel panel, Type command)
+        {
+            panel.AddItem(new PushButtonData("DorteLor", "DorteLor", command.Assembly.Location, command.FullName));
+            return panel;
+        }
+    }
+
     public partial class ExtAppLiteCustom
     {
         /// <summary>
@@ -12,8 +23,7 @@ namespace NormeBex.ExcludeWELRARIO
         {
             RibbonPanel panel = (isDralaliaRMEPLance ? GetRibonPanelByID("DRALALIA", "NormeBex", application) : null)
                 ?? application.CreateRibbonPanel("NormeBex");
-            panel.AddItem(new PushButtonData("DorteLor", "DorteLor", typeof(ExtCmdLiteCustom).Assembly.Location, typeof(ExtCmdLiteCustom).FullName));
-            return panel;
+            return ExtAppButton.AddTo(panel, typeof(ExtCmdLiteCustom));
         }
     }
 
@@ -26,8 +36,7 @@ namespace NormeBex.ExcludeWELRARIO
         {
             RibbonPanel panel = (isDralaliaRMEPLance ? GetRibonPanelByID("DRALALIA", "NormeBex", application) : null)
                 ?? application.CreateRibbonPanel("NormeBex");
-            panel.AddItem(new PushButtonData("DorteLor", "DorteLor", typeof(ExtCmdStore).Assembly.Location, typeof(ExtCmdStore).FullName));
-            return panel;
+            return ExtAppButton.AddTo(panel, typeof(ExtCmdStore));
         }
     }
 
@@ -35,7 +44,7 @@ namespace NormeBex.ExcludeWELRARIO
     {
         private void CreateRibbonPanel(RibbonPanel panel)
         {
-            panel.AddItem(new PushButtonData("DorteLor", "DorteLor", typeof(ExtCmdOLD).Assembly.Location, typeof(ExtCmdOLD).FullName));
+            ExtAppButton.AddTo(panel, typeof(ExtCmdOLD));
         }
     }
 
@@ -43,7 +52,7 @@ namespace NormeBex.ExcludeWELRARIO
     {
         private void CreateRibbonPanel(RibbonPanel panel)
         {
-            panel.AddItem(new PushButtonData("DorteLor", "DorteLor", typeof(ExtCmdWithBUtton).Assembly.Location, typeof(ExtCmdWithBUtton).FullName));
+            ExtAppButton.AddTo(panel, typeof(ExtCmdWithBUtton));
         }
     }
 
@@ -51,7 +60,7 @@ namespace NormeBex.ExcludeWELRARIO
     {
         private void CreateRibbonPanel(RibbonPanel panel)
         {
-            panel.AddItem(new PushButtonData("DorteLor", "DorteLor", typeof(ExtCmdZalsaren_V1).Assembly.Location, typeof(ExtCmdZalsaren_V1).FullName));
+            ExtAppButton.AddTo(panel, typeof(ExtCmdZalsaren_V1));
         }
     }
 }
