@@ -37,7 +37,29 @@ namespace NormeBex.ExcludeWELRARIO
         public Result Execute(ExternalCommandData cmdData, ref string msg, ElementSet elemSet)
         {
             _cachedCmdData = cmdData;
-            return ExtCmdShowPane.Execute(cmdData, ExtApp.paneId);
+
+
+            try
+            {
+                // The message box is shown first, and the throw then routes the same case into the
+                // logging catch.
+                if (!DockablePane.PaneExists(ExtApp.paneId))
+                { MessageBox.Show("Ereur 9845"); throw new Exception("Ereur 9845 paneId introuvable.");}
+
+                DockablePane dockablePane = CachedUiApp.GetDockablePane(ExtApp.paneId);
+
+                if (dockablePane != null)
+                { dockablePane.Show(); }
+                else { throw new Exception("Ereur 987545 pane null."); }
+
+                return Result.Succeeded;
+
+            }
+            catch (Exception exc)
+            {
+                Log.Message(exc,1);
+                return Result.Failed;
+            }
         }
     }
 }

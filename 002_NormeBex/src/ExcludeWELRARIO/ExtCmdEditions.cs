@@ -6,8 +6,8 @@ using Autodesk.Revit.DB;
 namespace NormeBex.ExcludeWELRARIO
 {
     /// <summary>
-    /// Shows the pane of an edition, for ExtCmd and the commands below: every failure is logged
-    /// and returns Failed.
+    /// Shows the pane of an edition, as ExtCmd does for ExtApp: every failure is logged and
+    /// returns Failed.
     /// </summary>
     static class ExtCmdShowPane
     {
@@ -15,8 +15,6 @@ namespace NormeBex.ExcludeWELRARIO
         {
             try
             {
-                // The message box is shown first, and the throw then routes the same case into the
-                // logging catch.
                 if (!DockablePane.PaneExists(paneId))
                 { MessageBox.Show("Ereur 9845"); throw new Exception("Ereur 9845 paneId introuvable.");}
 
