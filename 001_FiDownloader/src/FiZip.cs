@@ -155,7 +155,7 @@ namespace FiDownloader
                     {
                         // Files of the same name, for example from an earlier run with the same
                         // URL, are replaced without a prompt.
-                        entry.Extract(sPathEntry, ExtractExistingFileAction.OverwriteSilently);
+                        entry.Extract(m_sPathExtractFolder, ExtractExistingFileAction.OverwriteSilently);
                     }
                 }
                 // GetFiles returns its whole list before the loop starts, so archives that come
