@@ -31,7 +31,6 @@ namespace NormeBex
             m_Name = "";
             m_Path = "";
             m_PathTagsFIle = string.Empty;
-            System.Windows.Forms.MessageBox.Show("samtest");
         }
         public Bible(string sPathFolder)
         {
@@ -50,6 +49,7 @@ namespace NormeBex
         [XmlIgnore]
         public Dictionary<string, string> m_BdRecherche;
 
+        [XmlIgnore]
         public Dictionary<string, string> BdRecherche
         {
             get { return m_BdRecherche; }

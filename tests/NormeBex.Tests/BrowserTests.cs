@@ -31,6 +31,25 @@ namespace NormeBex.Tests
         }
 
         [Fact]
+        public void ALibraryIsWrittenToXmlWithoutItsSearchIndexAndReadBack()
+        {
+            string sLib = Path.Combine(TestFiles.NewFolder(), "familles");
+            TestFiles.Rfa(sLib, "door.rfa");
+            var bible = new Bible(sLib);
+            bible.UpdateDbRecherche(true);
+            var xs = new System.Xml.Serialization.XmlSerializer(typeof(Bible));
+            var writer = new StringWriter();
+
+            xs.Serialize(writer, bible);
+            var lu = (Bible)xs.Deserialize(new StringReader(writer.ToString()));
+
+            Assert.Equal("familles", lu.Name);
+            Assert.Equal(sLib, lu.Path);
+            Assert.Equal(bible.PathTagsFIle, lu.PathTagsFIle);
+            Assert.Null(lu.BdRecherche);
+        }
+
+        [Fact]
         public void FamilyPictureComesFromTheBmpThenThePreviewThenThePlaceholderAndIsTaggedForATypeCatalogue()
         {
             string sLib = TestFiles.NewFolder();
