@@ -518,11 +518,15 @@ namespace NormeBex
                         var m_duct = FiPublicMethode.GetDuctHostingFamilySymbol(m_UIDocument, element_id);
                         if (m_duct != null)
                         {
-                            // Each placed element hosted on a duct gets "Gaine.Diam" set to 250;
-                            // [0] throws when the parameter is missing on either element.
+                            // Each placed element hosted on a duct gets "Gaine.Diam" set to 250, in a
+                            // transaction of its own since the placement has ended; [0] throws when
+                            // the parameter is missing on either element.
                             var param = new WelrarioRvt.FiParameter
                                 (m_duct.GetParameters("Diamètre")[0]);
+                            Transaction trans = new Transaction(m_UIDocument.Document, "Gaine.Diam");
+                            trans.Start();
                             m_UIDocument.Document.GetElement(element_id).GetParameters("Gaine.Diam")[0].Set(250);
+                            trans.Commit();
                             System.Windows.Forms.MessageBox.Show(m_duct.Name + " " + param.ValueAsString);
 
                         }

@@ -211,10 +211,15 @@ namespace Autodesk.Revit.UI
             PromptForFamilyInstancePlacement(familySymbol, new PromptForFamilyInstancePlacementOptions());
         }
 
-        /// <summary>The user's one click: one instance of the type, placed without a host.</summary>
+        /// <summary>
+        /// The user's one click: one instance of the type, with the type's parameters, placed on the
+        /// document's first duct when the options allow it, else without a host.
+        /// </summary>
         public void PromptForFamilyInstancePlacement(FamilySymbol familySymbol, PromptForFamilyInstancePlacementOptions options)
         {
-            FamilyInstance instance = Document.Add(new FamilyInstance { Name = familySymbol.Name, Symbol = familySymbol, Category = familySymbol.Category });
+            Element duct = options.PlaceAirTerminalOnDuct ? Document.Elements.OfType<Autodesk.Revit.DB.Mechanical.Duct>().FirstOrDefault() : null;
+            FamilyInstance instance = Document.Add(new FamilyInstance { Name = familySymbol.Name, Symbol = familySymbol, Category = familySymbol.Category, Host = duct });
+            instance.Parameters.AddRange(familySymbol.Parameters.Select(p => new Parameter(instance, p.Name)));
             Console.WriteLine("[Revit] placed " + familySymbol.FamilyName + " : " + familySymbol.Name);
             Document.Application.OnDocumentChanged(Document, new List<ElementId> { instance.Id });
         }

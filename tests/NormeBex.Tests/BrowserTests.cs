@@ -185,5 +185,26 @@ namespace NormeBex.Tests
             Assert.Equal(3, placed.Count);
             Assert.All(placed, p => Assert.Same(item.FamilySymbol, p.Symbol));
         }
+
+        [Fact]
+        public void AFamilyDroppedOnADuctGetsItsDiameterSet()
+        {
+            var application = new Application();
+            var uiApp = new UIApplication(application);
+            var document = new Document(application);
+            uiApp.ActiveUIDocument = new UIDocument(uiApp, document);
+            var item = new FamilyItem(new FileInfo(TestFiles.Rfa(TestFiles.NewFolder(), "bouche.rfa")));
+            UIApplication.DoDragDrop(null, new FiLoadFamilyFromDrag(item));
+            item.FamilySymbol.Parameters.Add(new Parameter(item.FamilySymbol, "Gaine.Diam"));
+            var duct = document.Add(new Autodesk.Revit.DB.Mechanical.Duct { Name = "Gaine" });
+            duct.Parameters.Add(new Parameter(duct, "Diamètre"));
+
+            // The message box that then names the duct needs a display, which this run has not.
+            Record.Exception(() => UIApplication.DoDragDrop(null, new FiLoadFamilyFromDrag(item)));
+
+            FamilyInstance placed = new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Last();
+            Assert.Same(duct, placed.Host);
+            Assert.Equal("250", placed.GetParameters("Gaine.Diam")[0].AsValueString());
+        }
     }
 }
