@@ -46,6 +46,8 @@ namespace NormeBex
         System.Windows.Media.Brush brushGray;
         private List<TabItem> _tabItems;
         private TabItem _tabAdd;
+        // Numbers the favourites tabs' Names, which stay unique after a tab is deleted.
+        private int _tabNumber;
         FiFavoris oFiFavoris;
         System.Windows.Forms.ImageList imagelistFavorisLarge;
         private bool _shown;
@@ -718,7 +720,7 @@ namespace NormeBex
             }
 
             DirectoryInfo oDirectoryInfo = new DirectoryInfo(sSlectedChapitrePath);
-            FileInfo[] listAllFiles = null;
+            FileInfo[] listAllFiles = new FileInfo[0];
             try
             {
                 listAllFiles = oDirectoryInfo.GetFiles();
@@ -969,7 +971,7 @@ namespace NormeBex
             TabItem tab = new TabItem
             {
                 Header = NormeBex.Resources.DicoLanguage.frm44 + " " + count,
-                Name = NormeBex.Resources.DicoLanguage.frm44 + count,
+                Name = NormeBex.Resources.DicoLanguage.frm44 + (++_tabNumber),
                 HeaderTemplate = tabDynamic.FindResource("TabHeader") as DataTemplate
             };
 
@@ -1014,7 +1016,7 @@ namespace NormeBex
             TabItem tab = new TabItem
             {
                 Header = fiTabItem.Name,
-                Name = NormeBex.Resources.DicoLanguage.frm44 + count,
+                Name = NormeBex.Resources.DicoLanguage.frm44 + (++_tabNumber),
                 HeaderTemplate = tabDynamic.FindResource("TabHeader") as DataTemplate
             };
             tab.MouseDoubleClick += new MouseButtonEventHandler(tab_MouseDoubleClick);
@@ -1152,7 +1154,7 @@ namespace NormeBex
                     System.Windows.Forms.MessageBox.Show(NormeBex.Resources.DicoLanguage.ms20);
                     return;
                 }
-                if (System.Windows.MessageBox.Show(string.Format(NormeBex.Resources.DicoLanguage.ms21 + tabItemToDelete.Header.ToString()), "Remove Tab", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                if (System.Windows.MessageBox.Show(string.Format("{0}{1}", NormeBex.Resources.DicoLanguage.ms21, tabItemToDelete.Header), "Remove Tab", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                 {
                     TabItem selectedItem = tabDynamic.SelectedItem as TabItem;
                     tabDynamic.DataContext = null;
@@ -1655,7 +1657,7 @@ namespace NormeBex
             {
                 if (this.ActualWidth - GridPrincipale_Col2.Width.Value > 0)
                 {
-                    GridPrincipale_Col1.Width = new GridLength(this.ActualWidth);
+                    GridPrincipale_Col1.Width = new GridLength(this.ActualWidth - GridPrincipale_Col2.Width.Value);
                 }
 
                 // The family area gets whatever height the fixed rows leave. For example, with
