@@ -147,19 +147,20 @@ namespace NormeBex
             {
                 try
                 {
-                    // Image.FromStream is documented to need its stream kept open for the life of
-                    // the image, and this one is disposed as soon as the image is built.
+                    // Image.FromStream needs its stream for the life of the image, so the image
+                    // is copied before the stream is disposed.
                     using (FileStream stream = new FileStream(n2, FileMode.Open, FileAccess.Read))
-                        img_returned = Image.FromStream(stream);
+                    using (Image image = Image.FromStream(stream))
+                        img_returned = new Bitmap(image);
                 }
                 catch (Exception ex)
                 {
                     Log.Message(ex, 0);
                     FiPublicMethode.AfficherErreur(ex.ToString() + "\r\n" + n2);
+                    // A .bmp that fails to load gives the placeholder.
+                    img_returned = FiPublicMethode.GetImgNotFoundImage();
                 }
 
-                // The .bmp branch returns early and never reaches the placeholder, so a .bmp that
-                // fails to load yields null.
                 img_returned = TagImage(img_returned);
 
                 return img_returned;
@@ -378,13 +379,13 @@ namespace NormeBex
                         FiDecry myDecry = new FiDecry(fileInfo.FullName);
 
                         string tempFile = myDecry.Open();
-                        // Errors on a protected file roll back and return false with no message,
-                        // unlike the other paths.
+                        // Errors on a protected file are shown, then roll back and return false.
                         m_Document.LoadFamily(tempFile, new FiFamilyOption(), out fm);
                         myDecry.Close(tempFile);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        FiPublicMethode.AfficherErreur(ex.Message);
                         trans.RollBack();
                         return false;
                     }
