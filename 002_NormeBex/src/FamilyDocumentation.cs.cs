@@ -66,16 +66,17 @@ namespace NormeBex
         }
         /// <summary>
         /// Overwrites the file at sPathSave. On failure the error is shown and false is returned;
-        /// the stream is only closed on success.
+        /// the stream is closed either way.
         /// </summary>
         internal static bool Save(TagsFamily oDoc, string sPathSave)
         {
             try
             {
-                FileStream fs = File.Open(sPathSave, FileMode.Create);
-                System.Xml.Serialization.XmlSerializer xs = new System.Xml.Serialization.XmlSerializer(typeof(TagsFamily));
-                xs.Serialize(fs, oDoc);
-                fs.Close();
+                using (FileStream fs = File.Open(sPathSave, FileMode.Create))
+                {
+                    System.Xml.Serialization.XmlSerializer xs = new System.Xml.Serialization.XmlSerializer(typeof(TagsFamily));
+                    xs.Serialize(fs, oDoc);
+                }
                 return true;
             }
             catch (Exception e)
@@ -207,10 +208,11 @@ namespace NormeBex
 
             try
             {
-                FileStream fs = System.IO.File.Open(sPathSave, FileMode.Create);
-                System.Xml.Serialization.XmlSerializer xs = new System.Xml.Serialization.XmlSerializer(typeof(FamilyDocumentation));
-                xs.Serialize(fs, oFamilyDoc);
-                fs.Close();
+                using (FileStream fs = System.IO.File.Open(sPathSave, FileMode.Create))
+                {
+                    System.Xml.Serialization.XmlSerializer xs = new System.Xml.Serialization.XmlSerializer(typeof(FamilyDocumentation));
+                    xs.Serialize(fs, oFamilyDoc);
+                }
                 return true;
             }
             catch (Exception e)

@@ -34,8 +34,9 @@ namespace NormeBex
             oGraphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
             oGraphics.DrawImage(_image, new Rectangle(0, 0, width, height), new Rectangle(0, 0, _image.Width, _image.Height), GraphicsUnit.Pixel);
             oGraphics.DrawImage(_logo, oBitmap.Width - 50, oBitmap.Height - 50);
-            // Save only records the Graphics state; the Graphics object is not disposed here.
+            // Save only records the Graphics state; the Graphics object is disposed after it.
             oGraphics.Save();
+            oGraphics.Dispose();
             try
             {
                 im = oBitmap;
@@ -67,6 +68,7 @@ namespace NormeBex
             oGraphics.DrawImage(_image, new Rectangle(0, 0, width, height), new Rectangle(0, 0, _image.Width, _image.Height), GraphicsUnit.Pixel);
             oGraphics.DrawImage(_logo, iWidth, iHeight);
             oGraphics.Save();
+            oGraphics.Dispose();
             try
             {
                 im = oBitmap;
