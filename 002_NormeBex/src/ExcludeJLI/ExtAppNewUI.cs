@@ -168,12 +168,11 @@ namespace NormeBex.ExcludeJLI
         }
 
         /// <summary>
-        /// Assumes DefaultMainPage was created. If startup returned early, the null access is
-        /// caught and reported as Failed.
+        /// When startup returned before DefaultMainPage was created, saving is skipped.
         /// </summary>
         public Result OnShutdown(UIControlledApplication uiApp)
         {
-            if (!_RibbonExist)
+            if (!_RibbonExist || DefaultMainPage == null)
             {
                 return Result.Cancelled;
             }

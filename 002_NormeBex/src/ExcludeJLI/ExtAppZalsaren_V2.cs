@@ -103,9 +103,9 @@ namespace NormeBex.ExcludeJLI
         /// </summary>
         public Result OnShutdown(UIControlledApplication uiApp)
         {
-            // _RibbonExist is only ever initialised to true in this class, so shutdown always goes
-            // on to save.
-            if (!_RibbonExist)
+            // _RibbonExist is only ever initialised to true in this class; a startup cancelled
+            // before DefaultMainPage was created, for lack of the ribbon panel, skips saving.
+            if (!_RibbonExist || DefaultMainPage == null)
             {
                 return Result.Cancelled;
             }

@@ -258,9 +258,9 @@ namespace NormeBex.ExcludeWELRARIO
 
         public Autodesk.Revit.UI.Result OnShutdown(UIControlledApplication uiApp)
         {
-            // When startup failed for lack of the ribbon tab, DefaultMainPage was never created,
-            // so saving is skipped.
-            if (_RibbonExist == false)
+            // When startup failed or was cancelled before DefaultMainPage was created, for lack of
+            // the ribbon tab, a licence or the panel, saving is skipped.
+            if (_RibbonExist == false || DefaultMainPage == null)
                 return Result.Cancelled;
             
             try
