@@ -11,8 +11,6 @@ namespace Autodesk.Revit.UI
 {
     public enum Result { Succeeded, Failed, Cancelled }
 
-    public enum Tab { AddIns }
-
     public enum PostableCommand { Save }
 
     public enum DockPosition { Tabbed }
@@ -149,8 +147,6 @@ namespace Autodesk.Revit.UI
             panels.Add(panel);
             return panel;
         }
-
-        public List<RibbonPanel> GetRibbonPanels(Tab tab) { return GetRibbonPanels(AddInsTab); }
 
         public List<RibbonPanel> GetRibbonPanels(string tabName)
         {

@@ -186,8 +186,8 @@ namespace NormeBex.ExcludeJLI
         }
 
         /// <summary>
-        /// Matches tabs by Id ignoring case, but then searches the panels of the built-in Add-Ins
-        /// tab whatever the matched tab is. Returns null when nothing matches.
+        /// Matches tabs by Id ignoring case, then searches the panels of the matched tab. Returns
+        /// null when nothing matches.
         /// </summary>
         private RibbonPanel GetRibonPanelByID(string idTab, string ribonName, UIControlledApplication application)
         {
@@ -197,7 +197,7 @@ namespace NormeBex.ExcludeJLI
                 {
                     if (tabTemp.Id.ToUpper().Equals(idTab.ToUpper()))
                     {
-                        foreach (RibbonPanel panelTemp in application.GetRibbonPanels(Tab.AddIns))
+                        foreach (RibbonPanel panelTemp in application.GetRibbonPanels(tabTemp.Name))
                         {
                             if (panelTemp.Name.ToUpper().Equals(ribonName.ToUpper()))
                             {

@@ -333,9 +333,8 @@ namespace NormeBex.ExcludeWELRARIO
         }
 
         /// <summary>
-        /// The tab is matched by Id, ignoring case, but panels are taken from the Add-Ins tab. An
-        /// error on one tab is swallowed and the next tab is tried. Returns null when nothing
-        /// matches.
+        /// The tab is matched by Id, ignoring case, and panels are taken from that tab. An error on
+        /// one tab is swallowed and the next tab is tried. Returns null when nothing matches.
         /// </summary>
         private RibbonPanel GetRibonPanelByID(string idTab, string ribonName, UIControlledApplication application)
         {
@@ -345,7 +344,7 @@ namespace NormeBex.ExcludeWELRARIO
                 {
                     if (tabs.Id.ToUpper().Equals(idTab.ToUpper()))
                     {
-                        foreach (RibbonPanel panel in application.GetRibbonPanels(Tab.AddIns))
+                        foreach (RibbonPanel panel in application.GetRibbonPanels(tabs.Name))
                         {
                             if (panel.Name.ToUpper().Equals(ribonName.ToUpper()))
                             {

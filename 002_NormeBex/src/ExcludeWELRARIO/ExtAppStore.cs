@@ -252,7 +252,7 @@ namespace NormeBex.ExcludeWELRARIO
                 {
                     if (tab.Id.ToUpper().Equals(idTab.ToUpper()))
                     {
-                        foreach (Autodesk.Revit.UI.RibbonPanel panel in application.GetRibbonPanels(Autodesk.Revit.UI.Tab.AddIns))
+                        foreach (Autodesk.Revit.UI.RibbonPanel panel in application.GetRibbonPanels(tab.Name))
                         {
                             if (panel.Name.ToUpper().Equals(ribonName.ToUpper()))
                             {
