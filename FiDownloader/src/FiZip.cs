@@ -188,7 +188,7 @@ namespace FiDownloader
                 // the extracted files stay on disk.
                 try
                 {
-                    UpdateTreeview(m_sPathExtractFolder);
+                    UpdateListView(m_sPathExtractFolder);
                 }
                 catch (Exception ex)
                 {
@@ -214,7 +214,7 @@ namespace FiDownloader
         /// Throws when the folder is missing or holds no .rfa file at any depth; the caller turns
         /// this into a message.
         /// </summary>
-        private void UpdateTreeview(string sFodlerPath)
+        private void UpdateListView(string sFodlerPath)
         {
             if (!Directory.Exists(m_sPathExtractFolder))
             {

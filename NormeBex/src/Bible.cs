@@ -75,10 +75,10 @@ namespace NormeBex
 
         internal string GetResume()
         {
-            var plop = new StringBuilder();
-            plop.AppendLine("Nom fichier bible " + m_Name);
-            plop.AppendLine("Chemin repertoire bible " + m_Path);
-            return plop.ToString();
+            var resume = new StringBuilder();
+            resume.AppendLine("Nom fichier bible " + m_Name);
+            resume.AppendLine("Chemin repertoire bible " + m_Path);
+            return resume.ToString();
         }
 
         /// <summary>
@@ -129,9 +129,9 @@ namespace NormeBex
                     }
                 }
             }
-            catch (Exception fot)
+            catch (Exception ex)
             {
-                Log.Message(fot);
+                Log.Message(ex);
             }
 
 

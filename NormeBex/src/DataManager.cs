@@ -38,12 +38,12 @@ namespace NormeBex
 
             // Each immediate sub-folder of the library is one store; files at the top level are
             // not stores.
-            var cccc = System.IO.Directory.GetDirectories(m_bibleFF.Path);
+            var dossiers = System.IO.Directory.GetDirectories(m_bibleFF.Path);
 
-            foreach (var item in cccc.ToList())
+            foreach (var item in dossiers.ToList())
             {
-                var aa = new Magasin(item);
-                m_Magasins.Add(aa);
+                var magasin = new Magasin(item);
+                m_Magasins.Add(magasin);
             }
             // Sorted only here; stores added later by AddMagasin are appended unsorted.
             m_Magasins = m_Magasins.OrderBy(X => X.Nom).ToList();

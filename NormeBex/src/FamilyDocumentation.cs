@@ -93,26 +93,26 @@ namespace NormeBex
         /// </summary>
         internal static TagsFamily Load(string sPath)
         {
-            TagsFamily oFamilyDocumentation;
+            TagsFamily oTagsFamily;
 
             if (File.Exists(sPath))
 
             {
                 using (FileStream fs = File.OpenRead(sPath))
                 {
-                    oFamilyDocumentation = new TagsFamily();
+                    oTagsFamily = new TagsFamily();
 
                     try
                     {
                         System.Xml.Serialization.XmlSerializer xs = new System.Xml.Serialization.XmlSerializer(typeof(TagsFamily));
 
                         object o = xs.Deserialize(fs);
-                        oFamilyDocumentation = (TagsFamily)o;
+                        oTagsFamily = (TagsFamily)o;
                     }
                     catch (Exception e)
                     {
                         FiPublicMethode.AfficherErreur(e.Message);
-                        oFamilyDocumentation = null;
+                        oTagsFamily = null;
                     }
                 }
             }
@@ -120,7 +120,7 @@ namespace NormeBex
             {
                 return null;
             }
-            return oFamilyDocumentation;
+            return oTagsFamily;
         }
 
         /// <summary>

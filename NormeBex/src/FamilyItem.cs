@@ -139,24 +139,23 @@ namespace NormeBex
         /// <returns></returns>
         public System.Drawing.Image GetImage()
         {
-            string n = m_fileinfo.FullName.ToLowerInvariant(); ;
-            string n2 = n.Replace(".rfa", ".bmp");
+            string sPathFamille = m_fileinfo.FullName.ToLowerInvariant();
             Image img_returned = null;
             //'*********************chargement de l'image***********************
-            if (File.Exists(n2))
+            if (File.Exists(m_ExterneImage))
             {
                 try
                 {
                     // Image.FromStream needs its stream for the life of the image, so the image
                     // is copied before the stream is disposed.
-                    using (FileStream stream = new FileStream(n2, FileMode.Open, FileAccess.Read))
+                    using (FileStream stream = new FileStream(m_ExterneImage, FileMode.Open, FileAccess.Read))
                     using (Image image = Image.FromStream(stream))
                         img_returned = new Bitmap(image);
                 }
                 catch (Exception ex)
                 {
                     Log.Message(ex, 0);
-                    FiPublicMethode.AfficherErreur(ex.ToString() + "\r\n" + n2);
+                    FiPublicMethode.AfficherErreur(ex.ToString() + "\r\n" + m_ExterneImage);
                     // A .bmp that fails to load gives the placeholder.
                     img_returned = FiPublicMethode.GetImgNotFoundImage();
                 }
@@ -165,11 +164,11 @@ namespace NormeBex
 
                 return img_returned;
             }
-            if (FiPublicMethode.IsEncrepted(n))
+            if (FiPublicMethode.IsEncrepted(sPathFamille))
             {
                 try
                 {
-                    FiDecry myDecry = new FiDecry(n);
+                    FiDecry myDecry = new FiDecry(sPathFamille);
 
                     string tempFile = myDecry.Open();
                     // The preview is read from the temporary decrypted copy, which Close removes
@@ -180,19 +179,19 @@ namespace NormeBex
                 }
                 catch (Exception ex)
                 {
-                    FiPublicMethode.AfficherErreur(ex.ToString() + "\r\n" + n);
+                    FiPublicMethode.AfficherErreur(ex.ToString() + "\r\n" + sPathFamille);
                 }
             }
             else
             {
                 try
                 {
-                    Storage mystore = new Storage(n);
+                    Storage mystore = new Storage(sPathFamille);
                     img_returned = mystore.ThumbnailImage.GetPreviewAsImage();
                 }
                 catch (Exception ex)
                 {
-                    FiPublicMethode.AfficherErreur(ex.ToString() + "\r\n" + n);
+                    FiPublicMethode.AfficherErreur(ex.ToString() + "\r\n" + sPathFamille);
                 }
             }
 
@@ -230,8 +229,8 @@ namespace NormeBex
 
             try
             {
-                FiImageTag Os = new FiImageTag(FiPublicMethode.GetImgTagManyFamille(), img_returned);
-                img_returned = Os.DupliquerLesImages();
+                FiImageTag imageTag = new FiImageTag(FiPublicMethode.GetImgTagManyFamille(), img_returned);
+                img_returned = imageTag.DupliquerLesImages();
                 return img_returned;
             }
             catch (Exception ex)
@@ -296,10 +295,10 @@ namespace NormeBex
         /// essai de charger une famille avec plusieurs family symbole. renvoi un booléen, va verifier si on a le txt
         /// si pas return false
         /// </summary>
-        /// <param name="m_Document"></param>
+        /// <param name="document"></param>
         /// <param name="annuler">permet de savoir si l'utilisateur a annuler la procedure ?</param>
         /// <returns></returns>
-        internal bool LoadFamilyManySymbol(Document m_Document, out bool annuler)
+        internal bool LoadFamilyManySymbol(Document document, out bool annuler)
         {
             annuler = false;
             WindowChoiceType awc = new WindowChoiceType(m_Txt);
@@ -310,9 +309,9 @@ namespace NormeBex
                 // transaction below starts.
                 if (awc.LoadAllFamily)
                 {
-                    if (!LoadFamily(m_Document)) FiPublicMethode.AfficherErreur("Erreur inconnu 15697b");
+                    if (!LoadFamily(document)) FiPublicMethode.AfficherErreur("Erreur inconnu 15697b");
                 }
-                Transaction trans = new Transaction(m_Document, "Charger Famille Many Symbol");
+                Transaction trans = new Transaction(document, "Charger Famille Many Symbol");
                 try
                 {
                     trans.Start();
@@ -325,7 +324,7 @@ namespace NormeBex
                             string tempFile = myDecry.Open();
                             // The chosen type is loaded from the temporary decrypted copy, and the
                             // copy is closed before the commit.
-                            m_Document.LoadFamilySymbol(tempFile, awc.SelectedSymbole, new FiFamilyOptionAlwaysLoad(), out typ);
+                            document.LoadFamilySymbol(tempFile, awc.SelectedSymbole, new FiFamilyOptionAlwaysLoad(), out typ);
                             myDecry.Close(tempFile);
                         }
                         catch (Exception ex)
@@ -339,7 +338,7 @@ namespace NormeBex
                     }
                     else
                     {
-                        m_Document.LoadFamilySymbol(this.fileInfo.FullName, awc.SelectedSymbole, new FiFamilyOptionAlwaysLoad(), out typ);
+                        document.LoadFamilySymbol(this.fileInfo.FullName, awc.SelectedSymbole, new FiFamilyOptionAlwaysLoad(), out typ);
                     }
                     trans.Commit();
                     // The symbol is stored even when null, which replaces any symbol set earlier.
@@ -362,11 +361,11 @@ namespace NormeBex
         /// <summary>
         /// charge la famille
         /// </summary>
-        /// <param name="m_Document"></param>
+        /// <param name="document"></param>
         /// <returns></returns>
-        internal bool LoadFamily(Document m_Document)
+        internal bool LoadFamily(Document document)
         {
-            Transaction trans = new Transaction(m_Document, "Charger Famille");
+            Transaction trans = new Transaction(document, "Charger Famille");
             FamilySymbol typ = null;
             Family fm = null;
             try
@@ -380,7 +379,7 @@ namespace NormeBex
 
                         string tempFile = myDecry.Open();
                         // Errors on a protected file are shown, then roll back and return false.
-                        m_Document.LoadFamily(tempFile, new FiFamilyOption(), out fm);
+                        document.LoadFamily(tempFile, new FiFamilyOption(), out fm);
                         myDecry.Close(tempFile);
                     }
                     catch (Exception ex)
@@ -392,7 +391,7 @@ namespace NormeBex
                 }
                 else
                 {
-                    m_Document.LoadFamily(this.fileInfo.FullName, new FiFamilyOption(), out fm);
+                    document.LoadFamily(this.fileInfo.FullName, new FiFamilyOption(), out fm);
                 }
 
                 trans.Commit();
@@ -409,7 +408,7 @@ namespace NormeBex
             // (case-sensitive).
             if (fm is null)
             {
-                fm = new FilteredElementCollector(m_Document).OfClass(typeof(Family))
+                fm = new FilteredElementCollector(document).OfClass(typeof(Family))
                     .FirstOrDefault(e => e.Name.Equals(this.NameWithoutExtension)) as Family;
             }
 
@@ -420,7 +419,7 @@ namespace NormeBex
             // still returns true.
             foreach (ElementId id in fm.GetFamilySymbolIds())
             {
-                typ = m_Document.GetElement(id) as FamilySymbol;
+                typ = document.GetElement(id) as FamilySymbol;
                 break;
             }
             m_FamilySymbol = typ;
@@ -440,8 +439,8 @@ namespace NormeBex
         /// <summary>
         /// set la famille methode dite première
         /// </summary>
-        /// <param name="m_UIDocument"></param>
-        internal void SetFamily(UIDocument m_UIDocument)
+        /// <param name="uiDocument"></param>
+        internal void SetFamily(UIDocument uiDocument)
         {
             if (this.FamilySymbol == null)
             {
@@ -450,9 +449,9 @@ namespace NormeBex
             }
             // Placement needs a symbol from LoadFamily or LoadFamilyManySymbol, otherwise a
             // message is shown and nothing is placed.
-            m_UIDocument.PromptForFamilyInstancePlacement(this.FamilySymbol);
+            uiDocument.PromptForFamilyInstancePlacement(this.FamilySymbol);
         }
-        internal void SetFamilyMethode2(UIDocument m_UIDocument)
+        internal void SetFamilyMethode2(UIDocument uiDocument)
         {
             if (this.FamilySymbol == null)
             {
@@ -460,27 +459,27 @@ namespace NormeBex
                 return;
             }
             //la methode 1 ne fonctionne pas invalid context
-            IList<Element> col = new FilteredElementCollector(m_UIDocument.Document).WhereElementIsElementType().ToElements();
-            ElementType ply = null;
+            IList<Element> col = new FilteredElementCollector(uiDocument.Document).WhereElementIsElementType().ToElements();
+            ElementType elementType = null;
             foreach (Element item in col)
             {
                 // Matching by a name substring can hit several types; the loop stops at the first
-                // one whose family name also matches, and otherwise ply keeps the last substring
-                // match.
+                // one whose family name also matches, and otherwise elementType keeps the last
+                // substring match.
                 if (item.Name.Contains(this.FamilySymbol.Name))
                 {
-                    ply = item as ElementType;
-                    if (ply != null && ply.FamilyName.Equals(this.FamilySymbol.FamilyName)) break;
+                    elementType = item as ElementType;
+                    if (elementType != null && elementType.FamilyName.Equals(this.FamilySymbol.FamilyName)) break;
                 }
 
             }
-            if (ply == null)
+            if (elementType == null)
             {
                 MessageBox.Show("null","erreur 251424");
                 return;
             }
 
-            if (m_UIDocument.CanPlaceElementType(ply))
+            if (uiDocument.CanPlaceElementType(elementType))
             {
                 try
                 {
@@ -488,7 +487,7 @@ namespace NormeBex
                     // prompt, so only elements created while placing are gathered; the finally
                     // block detaches it even if the prompt throws.
                     FiPublicMethode._added_element_ids.Clear();
-                    m_UIDocument.Application.Application.DocumentChanged +=
+                    uiDocument.Application.Application.DocumentChanged +=
                               new EventHandler
                               <Autodesk.Revit.DB.Events.DocumentChangedEventArgs>
                               (FiPublicMethode.OnDocumentChanged);
@@ -498,7 +497,7 @@ namespace NormeBex
                     // Lets air terminals attach to a duct face during placement.
                     opt.PlaceAirTerminalOnDuct = true;
 
-                    m_UIDocument.PromptForFamilyInstancePlacement(this.FamilySymbol,opt);
+                    uiDocument.PromptForFamilyInstancePlacement(this.FamilySymbol,opt);
                 }
                 catch (Exception ex)
                 {
@@ -506,7 +505,7 @@ namespace NormeBex
                 }
                 finally
                 {
-                    m_UIDocument.Application.Application.DocumentChanged -=
+                    uiDocument.Application.Application.DocumentChanged -=
                               new EventHandler
                               <Autodesk.Revit.DB.Events.DocumentChangedEventArgs>
                               (FiPublicMethode.OnDocumentChanged);
@@ -516,19 +515,19 @@ namespace NormeBex
 
                     foreach (ElementId element_id in FiPublicMethode._added_element_ids)
                     {
-                        var m_duct = FiPublicMethode.GetDuctHostingFamilySymbol(m_UIDocument, element_id);
-                        if (m_duct != null)
+                        var duct = FiPublicMethode.GetDuctHostingFamilySymbol(uiDocument, element_id);
+                        if (duct != null)
                         {
                             // Each placed element hosted on a duct gets "Gaine.Diam" set to 250, in a
                             // transaction of its own since the placement has ended; [0] throws when
                             // the parameter is missing on either element.
                             var param = new WelrarioRvt.FiParameter
-                                (m_duct.GetParameters("Diamètre")[0]);
-                            Transaction trans = new Transaction(m_UIDocument.Document, "Gaine.Diam");
+                                (duct.GetParameters("Diamètre")[0]);
+                            Transaction trans = new Transaction(uiDocument.Document, "Gaine.Diam");
                             trans.Start();
-                            m_UIDocument.Document.GetElement(element_id).GetParameters("Gaine.Diam")[0].Set(250);
+                            uiDocument.Document.GetElement(element_id).GetParameters("Gaine.Diam")[0].Set(250);
                             trans.Commit();
-                            System.Windows.Forms.MessageBox.Show(m_duct.Name + " " + param.ValueAsString);
+                            System.Windows.Forms.MessageBox.Show(duct.Name + " " + param.ValueAsString);
 
                         }
                     }
@@ -538,7 +537,7 @@ namespace NormeBex
             {
                 // Profile-category types cannot be placed in a project, so they get their own
                 // warning.
-                if (ply.Category.Name.ToUpper().Contains("PROFIL"))
+                if (elementType.Category.Name.ToUpper().Contains("PROFIL"))
                 {
                     FiPublicMethode.AfficherAvertissement(DicoLanguage.ms23);
                     return;

@@ -22,8 +22,8 @@ namespace NormeBex
         /// </summary>
         public string Open()
         {
-            DralaliaDecry64 fda = new DralaliaDecry64(_sPathFamille);
-            return fda.Open();
+            DralaliaDecry64 decry = new DralaliaDecry64(_sPathFamille);
+            return decry.Open();
         }
         
         public void Close(string pathAfterDecryp)

@@ -13,10 +13,10 @@ namespace NormeBex
         /// </summary>
         const int width = 250;
         const int height = 250;
-        public FiImageTag(Image image1, Image image2)
+        public FiImageTag(Image logo, Image image)
         {
-            this._logo = image1;
-            this._image = image2;
+            this._logo = logo;
+            this._image = image;
 
         }
 

@@ -12,32 +12,32 @@ namespace NormeBex
                 titre = "Zalsaren RMEP";
             }
 
-            Autodesk.Revit.UI.TaskDialog sta = new Autodesk.Revit.UI.TaskDialog(titre);
+            Autodesk.Revit.UI.TaskDialog taskDialog = new Autodesk.Revit.UI.TaskDialog(titre);
 
             if (!FiPublicMethode.IsZalsarenRmep)
             {
                
                     // The link footer appears only outside Zalsaren RMEP mode. The log id is
                     // appended after it, or shown alone otherwise.
-                    sta.FooterText = "<a href=\"http://support.vendor.example \">Dralalia</a>";
+                    taskDialog.FooterText = "<a href=\"http://support.vendor.example \">Dralalia</a>";
             }
 
             if (!string.IsNullOrEmpty(idLog))
             {
-                sta.FooterText += "   Log=" + idLog;
+                taskDialog.FooterText += "   Log=" + idLog;
             }
             // Zalsaren RMEP mode uses the title as the main instruction; otherwise a fixed
             // instruction is used.
-            sta.MainInstruction = "DorteLor";
+            taskDialog.MainInstruction = "DorteLor";
             if (FiPublicMethode.IsZalsarenRmep)
             {
-                sta.MainInstruction = titre;
+                taskDialog.MainInstruction = titre;
             }
             // Stops Revit from adding its own prefix to the window title.
-            sta.TitleAutoPrefix = false;
+            taskDialog.TitleAutoPrefix = false;
 
-            sta.MainContent = sMessage;
-            sta.Show();
+            taskDialog.MainContent = sMessage;
+            taskDialog.Show();
 
 
 
@@ -50,19 +50,19 @@ namespace NormeBex
         internal static void ShowWithTitle(string sMessage, string sTitle)
         {
 
-            Autodesk.Revit.UI.TaskDialog sta = new Autodesk.Revit.UI.TaskDialog("DorteLor");
+            Autodesk.Revit.UI.TaskDialog taskDialog = new Autodesk.Revit.UI.TaskDialog("DorteLor");
 
             if (!FiPublicMethode.IsZalsarenRmep)
             {
-                sta.FooterText = "<a href=\"http://support.vendor.example \">Dralalia</a>";
+                taskDialog.FooterText = "<a href=\"http://support.vendor.example \">Dralalia</a>";
 
             }
 
-            sta.MainInstruction = sTitle;
-            sta.TitleAutoPrefix = false;
+            taskDialog.MainInstruction = sTitle;
+            taskDialog.TitleAutoPrefix = false;
 
-            sta.MainContent = sMessage;
-            sta.Show();
+            taskDialog.MainContent = sMessage;
+            taskDialog.Show();
         }
     }
 }

@@ -146,10 +146,10 @@ namespace NormeBex
             {
                 if (lisViewFamilles.SelectedItems.Count > 0)
                 {
-                    FamilyItem fileinfo = lisViewFamilles.FocusedItem as FamilyItem;
-                    if (fileinfo != null)
+                    FamilyItem selectedFamily = lisViewFamilles.FocusedItem as FamilyItem;
+                    if (selectedFamily != null)
                     {
-                        WindowFamilyDoc oWindowFamilyDoc = new WindowFamilyDoc(fileinfo, m_DataManager);
+                        WindowFamilyDoc oWindowFamilyDoc = new WindowFamilyDoc(selectedFamily, m_DataManager);
                         bool? result = oWindowFamilyDoc.ShowDialog();
                         if (result == true)
                         {
@@ -804,9 +804,9 @@ namespace NormeBex
         {
             // The items are the double literals declared in the XAML, so the unboxing cast matches
             // their type.
-            double kvp = (double)cbFontSize.SelectedItem;
-            m_UserPreference.FontSize = kvp;
-            this.pagePrincipale.FontSize = kvp;
+            double fontSize = (double)cbFontSize.SelectedItem;
+            m_UserPreference.FontSize = fontSize;
+            this.pagePrincipale.FontSize = fontSize;
         }
 
         private void cbFonts_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -1364,8 +1364,8 @@ namespace NormeBex
             if (lisViewFamilles.SelectedItems.Count > 0)
             {
 
-                FamilyItem fileinfo = lisViewFamilles.FocusedItem as FamilyItem;
-                if (fileinfo != null)
+                FamilyItem selectedFamily = lisViewFamilles.FocusedItem as FamilyItem;
+                if (selectedFamily != null)
                 {
                     // The clicked button's DataContext is the tab header string. Selecting it in
                     // the combo lets the loop below find that tab by header.
@@ -1386,12 +1386,12 @@ namespace NormeBex
                         if (myFamilyListView != null)
                         {
 
-                            var familyitem = new FamilyItem(new System.IO.FileInfo(fileinfo.fileInfo.FullName));
+                            var familyitem = new FamilyItem(new System.IO.FileInfo(selectedFamily.fileInfo.FullName));
                             foreach (var item in myFamilyListView.Items)
                             {
                                 // As in ClickAddToFavoris, a family already in the tab is
                                 // recognised by item Name.
-                                if ((item as FamilyItem).Name == fileinfo.Name)
+                                if ((item as FamilyItem).Name == selectedFamily.Name)
                                 {
                                     System.Windows.Forms.MessageBox.Show("[" + familyitem.Name + "] existe déja dans [" + tab.Name + "]", "Dralalia");
                                     return;
@@ -1435,8 +1435,8 @@ namespace NormeBex
                     System.Windows.Forms.ListView myFamilyListView = (tb.Content as System.Windows.Forms.Integration.WindowsFormsHost).Child as System.Windows.Forms.ListView;
                     // The header text becomes the saved tab name, and the list's back colour
                     // becomes the tab colour. AddTabItem(FiTabItem) reads both back when loading.
-                    FiTabItem FiTabItem = new FiTabItem(tb.Header.ToString());
-                    FiTabItem.Couleur = myFamilyListView.BackColor;
+                    FiTabItem fiTabItem = new FiTabItem(tb.Header.ToString());
+                    fiTabItem.Couleur = myFamilyListView.BackColor;
 
                     foreach (var item in myFamilyListView.Items) //parcour tous les fichier de l'onglet
                     {
@@ -1445,10 +1445,10 @@ namespace NormeBex
                         {
                             // Only full file paths are stored. When loading, each path is checked
                             // with File.Exists and skipped if the file is gone.
-                            FiTabItem.ListeFamilyItems.Add(oFamilyItem.fileInfo.FullName);
+                            fiTabItem.ListeFamilyItems.Add(oFamilyItem.fileInfo.FullName);
                         }
                     }
-                    oFiFavoris.listFiTabItem.Add(FiTabItem);
+                    oFiFavoris.listFiTabItem.Add(fiTabItem);
                 }
 
 
@@ -1714,12 +1714,12 @@ namespace NormeBex
             {
                 if (lisViewFamilles.SelectedItems.Count > 0)
                 {
-                    FamilyItem fileinfo = lisViewFamilles.FocusedItem as FamilyItem;
-                    if (fileinfo != null)
+                    FamilyItem selectedFamily = lisViewFamilles.FocusedItem as FamilyItem;
+                    if (selectedFamily != null)
                     {
                         // This field holds the clicked family for the menu handlers, which receive
                         // only the MenuItem as sender.
-                        mySelectedFamilyFromMenu = fileinfo;
+                        mySelectedFamilyFromMenu = selectedFamily;
 
                         menuShowDocumentation = new System.Windows.Forms.MenuItem();
                         menuShowDocumentation.Text = NormeBex.Resources.DicoLanguage.ms8;
@@ -1730,7 +1730,7 @@ namespace NormeBex
                         // The PDF is looked for next to the family, using the lowercased full path
                         // with ".rfa" replaced. For example, "D:\Lib\Door.rfa" gives
                         // "d:\lib\door.pdf".
-                        string filepdf = fileinfo.fileInfo.FullName.ToLowerInvariant().Replace(".rfa", ".pdf");
+                        string filepdf = selectedFamily.fileInfo.FullName.ToLowerInvariant().Replace(".rfa", ".pdf");
                         if (File.Exists(filepdf))
                         {
                             System.Windows.Forms.MenuItem myPDFmenu = new System.Windows.Forms.MenuItem(NormeBex.Resources.DicoLanguage.ms13, new System.EventHandler(this.OpenPDF));
@@ -1771,7 +1771,7 @@ namespace NormeBex
 
                         // The "open folder" entry is offered only for families that are not
                         // encrypted.
-                        if (!FiPublicMethode.IsEncrepted(fileinfo.fileInfo.FullName))
+                        if (!FiPublicMethode.IsEncrepted(selectedFamily.fileInfo.FullName))
                         {
 
                             lisViewFamilles.ContextMenu.MenuItems.Add("-");
@@ -1878,8 +1878,8 @@ namespace NormeBex
             {
                 if (myListView.SelectedItems.Count > 0)
                 {
-                    FamilyItem fileinfo = myListView.FocusedItem as FamilyItem;
-                    if (fileinfo != null)
+                    FamilyItem selectedFamily = myListView.FocusedItem as FamilyItem;
+                    if (selectedFamily != null)
                     {
                         System.Windows.Forms.MenuItem myMenu = new System.Windows.Forms.MenuItem(NormeBex.Resources.DicoLanguage.ms11, new System.EventHandler(ClickDeleteFromFavoris));
                         myListView.ContextMenu.MenuItems.Add(myMenu);

@@ -35,13 +35,13 @@ namespace NormeBex
 
         private void btchoixcouleur_Click(object sender, RoutedEventArgs e)
         {
-            System.Windows.Forms.ColorDialog c = new System.Windows.Forms.ColorDialog();
-            c.FullOpen = true;
+            System.Windows.Forms.ColorDialog colorDialog = new System.Windows.Forms.ColorDialog();
+            colorDialog.FullOpen = true;
             // Opens on the current colour. If the picker is cancelled, Couleur does not change.
-            c.Color = this.Couleur;
-            if (c.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            colorDialog.Color = this.Couleur;
+            if (colorDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                this.Couleur = c.Color;
+                this.Couleur = colorDialog.Color;
             }
         }
 
@@ -55,12 +55,12 @@ namespace NormeBex
 
         private void MyPanelColor_Click(object sender, EventArgs e)
         {
-            System.Windows.Forms.ColorDialog c = new System.Windows.Forms.ColorDialog();
-            c.FullOpen = true;
-            c.Color = this.Couleur;
-            if (c.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            System.Windows.Forms.ColorDialog colorDialog = new System.Windows.Forms.ColorDialog();
+            colorDialog.FullOpen = true;
+            colorDialog.Color = this.Couleur;
+            if (colorDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                this.Couleur = c.Color;
+                this.Couleur = colorDialog.Color;
             }
         }
 
