@@ -221,8 +221,7 @@ namespace FiDownloader
                 throw new Exception("Directory.Exists=false");
             }
             DirectoryInfo directoryInfo = new DirectoryInfo(sFodlerPath);
-            FileInfo[] files = null;
-            files = directoryInfo.GetFiles("*.rfa", SearchOption.AllDirectories);
+            FileInfo[] files = directoryInfo.GetFiles("*.rfa", SearchOption.AllDirectories);
             if (files == null || files.Count() == 0)
             {
                 throw new Exception("Le fichier n'est pas valide, erreur 678dfg");
@@ -237,7 +236,7 @@ namespace FiDownloader
             {
                 NormeBex.FamilyItem familyItem = new NormeBex.FamilyItem(file);
                 m_WindowsDownloder.imageListLargeFamille.Images.Add(familyItem.DisplayName, familyItem.Image);
-                m_WindowsDownloder.listView.Items.Add((System.Windows.Forms.ListViewItem)familyItem);
+                m_WindowsDownloder.listView.Items.Add(familyItem);
             }
             m_WindowsDownloder.listView.EndUpdate();
             // Selecting the first item gives the insert button, enabled below, a default choice.

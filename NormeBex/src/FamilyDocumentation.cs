@@ -100,14 +100,11 @@ namespace NormeBex
             {
                 using (FileStream fs = File.OpenRead(sPath))
                 {
-                    oTagsFamily = new TagsFamily();
-
                     try
                     {
                         System.Xml.Serialization.XmlSerializer xs = new System.Xml.Serialization.XmlSerializer(typeof(TagsFamily));
 
-                        object o = xs.Deserialize(fs);
-                        oTagsFamily = (TagsFamily)o;
+                        oTagsFamily = (TagsFamily)xs.Deserialize(fs);
                     }
                     catch (Exception e)
                     {
@@ -237,11 +234,9 @@ namespace NormeBex
                 {
                     using (FileStream fs = System.IO.File.OpenRead(sPath))
                     {
-                        oFamilyDocumentation = new FamilyDocumentation();
                         System.Xml.Serialization.XmlSerializer xs = new System.Xml.Serialization.XmlSerializer(typeof(FamilyDocumentation));
 
-                        object o = xs.Deserialize(fs);
-                        oFamilyDocumentation = (FamilyDocumentation)o;
+                        oFamilyDocumentation = (FamilyDocumentation)xs.Deserialize(fs);
                     }
                 }
                 catch (Exception e)

@@ -26,8 +26,6 @@ namespace NormeBex
         /// </summary>
         public Image DupliquerLesImages()
         {
-            Image im = null;
-
             Bitmap oBitmap = new Bitmap(width, height);
 
             Graphics oGraphics = Graphics.FromImage(oBitmap);
@@ -37,18 +35,7 @@ namespace NormeBex
             // Save only records the Graphics state; the Graphics object is disposed after it.
             oGraphics.Save();
             oGraphics.Dispose();
-            try
-            {
-                im = oBitmap;
-                return im;
-            }
-
-            catch (Exception ex)
-            {
-                
-                System.Windows.Forms.MessageBox.Show(ex.Message);
-                return im;
-            }
+            return oBitmap;
 
         }
 
@@ -58,8 +45,6 @@ namespace NormeBex
         /// </summary>
         public Image DupliquerLesImages(int iWidth, int iHeight)
         {
-            Image im = null;
-
             Bitmap oBitmap = new Bitmap(width, height);
 
 
@@ -69,17 +54,7 @@ namespace NormeBex
             oGraphics.DrawImage(_logo, iWidth, iHeight);
             oGraphics.Save();
             oGraphics.Dispose();
-            try
-            {
-                im = oBitmap;
-                return im;
-            }
-
-            catch (Exception ex)
-            {
-                System.Windows.Forms.MessageBox.Show(ex.Message);
-                return im;
-            }
+            return oBitmap;
 
         }
     }

@@ -912,7 +912,6 @@ namespace NormeBex
                 imagelistFavorisLarge.ImageSize = new System.Drawing.Size(100, 100);
 
                 //lecture des favoris sauver dans le dossier utilistaur
-                oFiFavoris = new FiFavoris();
                 oFiFavoris = this.LoadFavoris();
 
                 if (oFiFavoris == null)
@@ -1792,7 +1791,7 @@ namespace NormeBex
                 string filepdf = (sender as System.Windows.Forms.MenuItem).Tag.ToString();
                 // The process is closed straight after start. Close only releases this handle, and
                 // the viewer keeps running.
-                var myProcess = new Process { StartInfo = { FileName = filepdf.ToString(), WindowStyle = ProcessWindowStyle.Maximized } };
+                var myProcess = new Process { StartInfo = { FileName = filepdf, WindowStyle = ProcessWindowStyle.Maximized } };
                 myProcess.Start();
                 myProcess.Close();
             }

@@ -88,7 +88,7 @@ namespace NormeBex.ExcludeJLI
                 {
                     Log.Message(ex, 1);
                 }
-                _cachedUiCtrApp.RegisterDockablePane(paneId, "DorteLor Lite", DefaultMainPage as IDockablePaneProvider);
+                _cachedUiCtrApp.RegisterDockablePane(paneId, "DorteLor Lite", DefaultMainPage);
             }
             catch (Exception ex)
             {

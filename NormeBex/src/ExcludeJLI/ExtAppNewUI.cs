@@ -81,13 +81,13 @@ namespace NormeBex.ExcludeJLI
                     // the outer catch and returns Failed.
                     if (FiPublicMethode.isLiteVersion)
                     {
-                        uiApp.RegisterDockablePane(paneId, "DorteLor - Lite", DefaultMainPage as IDockablePaneProvider);
+                        uiApp.RegisterDockablePane(paneId, "DorteLor - Lite", DefaultMainPage);
                     }
                     else
                     {
                         try
                         {
-                            uiApp.RegisterDockablePane(paneId, "DorteLor", DefaultMainPage as IDockablePaneProvider);
+                            uiApp.RegisterDockablePane(paneId, "DorteLor", DefaultMainPage);
                             Log.Message("Registrable dock panel from ExtAPP=" + paneId.Guid, 0);
                         }
                         catch (Exception ex)

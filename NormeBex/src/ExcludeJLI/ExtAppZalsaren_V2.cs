@@ -77,7 +77,7 @@ namespace NormeBex.ExcludeJLI
                 {
                     // If the block above threw, paneId keeps any value set by an earlier startup,
                     // or its default. Registration failures are shown but do not fail startup.
-                    uiApp.RegisterDockablePane(paneId, "ZALSAREN BIM Objects", DefaultMainPage as IDockablePaneProvider);
+                    uiApp.RegisterDockablePane(paneId, "ZALSAREN BIM Objects", DefaultMainPage);
                 }
                 catch (Exception ex)
                 {

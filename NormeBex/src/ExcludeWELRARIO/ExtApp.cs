@@ -84,7 +84,7 @@ namespace NormeBex.ExcludeWELRARIO
                     // it.
                     paneId = new DockablePaneId(DefaultMainPage.UserPreference.guidBrowser);
                     DockablePaneProviderData data = new DockablePaneProviderData();
-                    data.FrameworkElement = (FrameworkElement)DefaultMainPage;
+                    data.FrameworkElement = DefaultMainPage;
                     data.InitialState = new DockablePaneState();
                     data.InitialState.DockPosition = DockPosition.Tabbed;
                     // the dockable pane will be tabbed behind Properties
@@ -99,12 +99,12 @@ namespace NormeBex.ExcludeWELRARIO
                 // Lite registration has no local catch: an exception reaches the outer catch and
                 // startup returns Failed. The full edition only shows the message and carries on.
                 if (FiPublicMethode.isLiteVersion)
-                { uiApp.RegisterDockablePane(paneId, "DorteLor - Lite", (IDockablePaneProvider)DefaultMainPage); }
+                { uiApp.RegisterDockablePane(paneId, "DorteLor - Lite", DefaultMainPage); }
                 else
                 {
                     try
                     {
-                        uiApp.RegisterDockablePane(paneId, "DorteLor", (IDockablePaneProvider)DefaultMainPage);
+                        uiApp.RegisterDockablePane(paneId, "DorteLor", DefaultMainPage);
                         Log.Message("Registrable dock panel from ExtAPP=" + paneId.Guid.ToString(), 0);
                     }
                     catch (Exception exc)

@@ -136,7 +136,7 @@ namespace NormeBex.ExcludeWELRARIO
 
                 // Any registration error is shown to the user, but startup still goes on and
                 // returns Succeeded.
-                _cachedUiCtrApp.RegisterDockablePane(paneId, sTitle, (IDockablePaneProvider)DefaultMainPage);
+                _cachedUiCtrApp.RegisterDockablePane(paneId, sTitle, DefaultMainPage);
             }
             catch (Exception ex)
             {
@@ -311,10 +311,7 @@ namespace NormeBex.ExcludeWELRARIO
         /// </summary>
         private bool SetLiteMode(UIControlledApplication application)
         {
-            var originCUltureInfo = Thread.CurrentThread.CurrentUICulture;
-
             LanguageType rvtLang = application.ControlledApplication.Language;
-            string language = string.Empty;
 
             CultureInfo en = new CultureInfo("en");
             CultureInfo fr = new CultureInfo("fr");

@@ -91,7 +91,7 @@ namespace NormeBex.ExcludeWELRARIO
                     // will automatically be retrieved the next time the user starts Revit, and will be reinstated in its
                     // last saved state. You won't need to explicitly write code in the OnStartup method to show the pane.
                     DockablePaneProviderData data = new DockablePaneProviderData();
-                    data.FrameworkElement = (FrameworkElement)DefaultMainPage;
+                    data.FrameworkElement = DefaultMainPage;
                     data.InitialState = new DockablePaneState();
 
                     data.InitialState.DockPosition = DockPosition.Tabbed;
@@ -107,12 +107,12 @@ namespace NormeBex.ExcludeWELRARIO
                 // Lite registration is not wrapped locally. A failure there goes to the outer
                 // catch and startup returns Failed.
                 if (FiPublicMethode.isLiteVersion)
-                    uiApp.RegisterDockablePane(paneId, "DorteLor - Lite", (IDockablePaneProvider)DefaultMainPage);
+                    uiApp.RegisterDockablePane(paneId, "DorteLor - Lite", DefaultMainPage);
                 else
                 {
                     try
                     {
-                        uiApp.RegisterDockablePane(paneId, "DorteLor", (IDockablePaneProvider)DefaultMainPage);
+                        uiApp.RegisterDockablePane(paneId, "DorteLor", DefaultMainPage);
                         Log.Message("Registrable dock panel="+paneId.Guid.ToString(), 0);
                     }
                     catch (Exception ex)
@@ -141,8 +141,7 @@ namespace NormeBex.ExcludeWELRARIO
                 return false;
             }
 
-            string language = string.Empty;
-            language = System.Environment.GetEnvironmentVariable("LANGUECIMOJ");
+            string language = System.Environment.GetEnvironmentVariable("LANGUECIMOJ");
 
             if (!string.IsNullOrEmpty(language))
             {

@@ -91,7 +91,7 @@ namespace NormeBex.ExcludeWELRARIO
 
                 // Dockable panes can only be registered during OnStartup, so this cannot be
                 // deferred to the first command.
-                _cachedUiCtrApp.RegisterDockablePane(paneId, "DorteLor Lite", (IDockablePaneProvider)DefaultMainPage);
+                _cachedUiCtrApp.RegisterDockablePane(paneId, "DorteLor Lite", DefaultMainPage);
 
             }
             catch (System.Exception exc)
@@ -139,7 +139,7 @@ namespace NormeBex.ExcludeWELRARIO
                         // browser.
                         if (!dir.Key.ToUpper().Contains("DETAIL"))
                         {
-                            string sourceDirectory = (string)dir.Value;
+                            string sourceDirectory = dir.Value;
                             if (!string.IsNullOrEmpty(sourceDirectory) & Directory.Exists(sourceDirectory))
                             {
                                 // The parent directory of each library folder is passed along with

@@ -142,7 +142,7 @@ namespace NormeBex.ExcludeWELRARIO
                 // The title differs in lite mode. The pane id is the same either way.
                 if (FiPublicMethode.isLiteVersion == true)
                 {
-                    uiApp.RegisterDockablePane(paneId, "DorteLor - Lite", (IDockablePaneProvider)DefaultMainPage);
+                    uiApp.RegisterDockablePane(paneId, "DorteLor - Lite", DefaultMainPage);
 
                 }
                 else
@@ -150,7 +150,7 @@ namespace NormeBex.ExcludeWELRARIO
                     try
                     {
                         
-                        uiApp.RegisterDockablePane(paneId, "DorteLor", (IDockablePaneProvider)DefaultMainPage);
+                        uiApp.RegisterDockablePane(paneId, "DorteLor", DefaultMainPage);
                         Log.Message("Registrable dock panel=" + paneId.Guid, 0);
                     }
                     catch (Exception exc)

@@ -103,7 +103,7 @@ namespace NormeBex.ExcludeWELRARIO
                 {
                     paneId = new DockablePaneId(DefaultMainPage.UserPreference.guidBrowser);
                     DockablePaneProviderData data = new DockablePaneProviderData();
-                    data.FrameworkElement = (FrameworkElement)DefaultMainPage;
+                    data.FrameworkElement = DefaultMainPage;
                     data.InitialState = new DockablePaneState();
                     data.InitialState.DockPosition = DockPosition.Tabbed;
                     // the dockable pane will be tabbed behind Properties
@@ -118,14 +118,14 @@ namespace NormeBex.ExcludeWELRARIO
                 // Lite registration is not caught here. A failure reaches the outer catch and
                 // startup returns Failed.
                 if (FiPublicMethode.isLiteVersion)
-                    uiApp.RegisterDockablePane(paneId, "DorteLor - Lite", (IDockablePaneProvider)DefaultMainPage);
+                    uiApp.RegisterDockablePane(paneId, "DorteLor - Lite", DefaultMainPage);
                 else
                 {
                     try
                     {
                         // The full edition uses its own pane title. A failure is shown, and
                         // startup still succeeds.
-                        uiApp.RegisterDockablePane(paneId, "ZALSAREN BIM Objects", (IDockablePaneProvider)DefaultMainPage);
+                        uiApp.RegisterDockablePane(paneId, "ZALSAREN BIM Objects", DefaultMainPage);
                     }
                     catch (Exception ex)
                     {
