@@ -10,7 +10,7 @@ using Xunit;
 namespace NormeBex.Tests
 {
     /// <summary>
-    /// One test for each job of the browser that runs without WPF.
+    /// What the browser does that runs without WPF, one test each.
     /// </summary>
     public class BrowserTests
     {

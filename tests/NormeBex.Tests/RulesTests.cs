@@ -4,7 +4,7 @@ using Xunit;
 namespace NormeBex.Tests
 {
     /// <summary>
-    /// The rules that the browser's jobs rest on.
+    /// The rules under the browser's listing, search and loading of families.
     /// </summary>
     public class RulesTests
     {
