@@ -40,9 +40,9 @@ namespace NormeBex
             // not stores.
             var dossiers = System.IO.Directory.GetDirectories(m_bibleFF.Path);
 
-            foreach (var item in dossiers.ToList())
+            foreach (var dossier in dossiers)
             {
-                var magasin = new Magasin(item);
+                var magasin = new Magasin(dossier);
                 m_Magasins.Add(magasin);
             }
             // Sorted only here; stores added later by AddMagasin are appended unsorted.

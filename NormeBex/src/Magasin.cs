@@ -40,9 +40,9 @@ namespace NormeBex
         /// DirectoryInfo does not require the folder to exist, so a missing path still builds a
         /// Magasin.
         /// </summary>
-        public Magasin(String item)
+        public Magasin(String sPath)
         {
-            m_sPath = item;
+            m_sPath = sPath;
             m_DirectoryInfo = new DirectoryInfo(m_sPath);
             m_Nom = m_DirectoryInfo.Name;
         }
