@@ -126,7 +126,7 @@ namespace NormeBex.ExcludeWELRARIO
                     // This object is built here but not used. The docking layout comes from the
                     // provider passed to RegisterDockablePane.
                     DockablePaneProviderData data = new DockablePaneProviderData();
-                    data.FrameworkElement = DefaultMainPage as System.Windows.FrameworkElement;
+                    data.FrameworkElement = DefaultMainPage;
                     data.InitialState = new DockablePaneState();
                     data.InitialState.DockPosition = DockPosition.Tabbed;
                     data.InitialState.TabBehind = Autodesk.Revit.UI.DockablePanes.BuiltInDockablePanes.PropertiesPalette;
